@@ -2,7 +2,6 @@ using ManagedInterfaces;
 using BelsaTra.Utils;
 using System.Collections.Generic;
 using System.Linq;
-using Capture = ManagedInterfaces.Capture;
 using ZenroRa.Shared.InfoBox;
 
 namespace ZenroRa.Plugins.InfoBox

@@ -29,7 +29,7 @@ namespace ZenroRa.Shared.DownloadLinks
         /// changeSiteUrl writes the link into the returned site object itself, so the change is
         /// seen by every holder of that object.
         /// </summary>
-        public static SiteSessionInfo GetSiteHintByLink(bool isAudio, string link, ICaptureDataModel captureDataModel, bool changeSiteUrl)
+        public static SiteSessionInfo GetSiteHintByLink(bool isAudio, string link, ICaptureDataModel captureDataModel, bool changeSiteUrl = false)
         {
             var sourceKey = LinksResolver.GetSiteHintSourceKey(link, captureDataModel);
             var siteHint = LinksResolver.GetSiteHint(isAudio, sourceKey, captureDataModel);
@@ -108,7 +108,7 @@ namespace ZenroRa.Shared.DownloadLinks
             var links = new List<string>();
             if (!string.IsNullOrEmpty(info))
             {
-                links = new HashSet<string>(info.Split(System.Environment.NewLine.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries)).ToListIfNeeded();
+                links = new HashSet<string>(info.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries)).ToListIfNeeded();
             }
             return links;
         }

@@ -9,6 +9,10 @@ namespace ZenroRa.Shared.WebView2
         PlaybackStopped,
         PlaybackPaused,
         PlaybackResumed,
-        TimeUpdated
+        TimeUpdated,
+        TagsUpdated,
+        MetadataChanged,
+        NothingToPlayDetected,
+        DurationChanged
     }
 }

@@ -1,5 +1,4 @@
 using ManagedInterfaces;
-using Capture = ManagedInterfaces.Capture;
 using ZenroRa.Shared.InfoBox;
 
 namespace ZenroRa.Audio.ViewModel.RecordingSession

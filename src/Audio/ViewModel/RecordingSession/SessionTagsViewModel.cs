@@ -1,7 +1,6 @@
 using ManagedInterfaces;
 using System;
 using System.Windows.Input;
-using Capture = ManagedInterfaces.Capture;
 
 namespace ZenroRa.Audio.ViewModel.RecordingSession
 {

@@ -93,9 +93,9 @@ namespace ZenroRa.Video.ViewModel.InfoBox
       if (!this.DirectLinkDownload)
         return;
       bool changed = false;
-      // Live mode needs the internal recorder, so without it the stored choice falls back to
+      // Browse and load needs the internal recorder, so without it the stored choice falls back to
       // RecordAll.
-      if (siteHintsSettings.RecordingMode == RecordingModeType.Live && !this.SessionInfo.IsInternalRecordingSupported)
+      if (siteHintsSettings.RecordingMode == RecordingModeType.BrowseAndLoad && !this.SessionInfo.IsInternalRecordingSupported)
       {
         siteHintsSettings.RecordingMode = RecordingModeType.RecordAll;
         changed = true;
@@ -184,7 +184,7 @@ namespace ZenroRa.Video.ViewModel.InfoBox
       this.VideoInfoBox = InfoBoxSettingsExtractor.GetSettingsForVideo(this.SiteSourceKey, recordingSettings);
       if (this.IsInfoBoxFilled())
       {
-        List<string> warningSections = this.VideoInfoBox.WarningSections;
+        List<WarningSection> warningSections = this.VideoInfoBox.WarningSections;
         this.EnablePossibleRecordingOptions();
         this.FillActiveCriticalSettings(forceFullHD, highSpeed, enable6chAudio);
         // Warning sections are taken before the options and critical settings are filled and
@@ -204,7 +204,7 @@ namespace ZenroRa.Video.ViewModel.InfoBox
         if (this.DirectLinkDownload)
         {
           // Browse and load stays disabled when the internal recorder is missing, matching the
-          // Live fallback in UnpackSiteHintSettings.
+          // RecordAll fallback in UnpackSiteHintSettings.
           this.VideoInfoBoxOptions.IsBrowseAndLoadOptionEnabled = this.SessionInfo.IsInternalRecordingSupported;
           this.VideoInfoBoxOptions.IsRecordAllVideosOptionEnabled = true;
           this.VideoInfoBoxOptions.IsSelectVideoToRecordOptionEnabled = true;

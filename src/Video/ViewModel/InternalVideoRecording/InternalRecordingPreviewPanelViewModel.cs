@@ -182,7 +182,7 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         /// </summary>
         private async Task<Boolean> HasDownloadingInfo(String url)
         {
-            this.ActualLinkDescription = await LinksResolver.GetLinkDescriptionAsync(url, internalRecordingViewModel.VideoDataModel, ResolvingMode.Preview);
+            this.ActualLinkDescription = await LinksResolver.GetLinkDescriptionAsync(url, (CommonAudioVideoDataModel)internalRecordingViewModel.VideoDataModel, ResolvingMode.Preview);
 
             if (this.ActualLinkDescription != null)
             {

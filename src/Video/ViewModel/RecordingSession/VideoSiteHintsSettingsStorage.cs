@@ -3,6 +3,7 @@ using System.Linq;
 
 using ManagedInterfaces;
 using TormeraComponents;
+using Capture;
 
 namespace ZenroRa.Video.ViewModel.RecordingSession
 {
