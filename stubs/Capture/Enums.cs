@@ -19,7 +19,6 @@ namespace Capture
         PreviewProtection,
         SettingsChanged,
         CopyPasteLink,
-        DragAndDrop,
         QuestionWithCheckbox,
         Confirmation,
         RecordingInfo,

@@ -20,16 +20,15 @@ namespace TormeraComponents
 
     public class FeaturesValidator
     {
-        private readonly HashSet<EnumTormeraFeatures> allowedByTest = new HashSet<EnumTormeraFeatures>();
-
         /// <summary>
-        /// For tests only: nothing in the program calls it, so every feature stays refused there.
+        /// Features a test allows for itself; nothing in the program adds to it, so there every feature
+        /// stays refused.
         /// </summary>
-        public void AllowForTest(EnumTormeraFeatures feature) => this.allowedByTest.Add(feature);
+        public HashSet<EnumTormeraFeatures> AllowedByTest { get; } = new HashSet<EnumTormeraFeatures>();
 
-        public bool isFeatureAllowed(EnumTormeraFeatures feature, bool showDialog) => this.allowedByTest.Contains(feature);
+        public bool isFeatureAllowed(EnumTormeraFeatures feature, bool showDialog) => this.AllowedByTest.Contains(feature);
 
-        public bool isFeatureAllowed(EnumTormeraFeatures feature, bool showDialog, Window owner) => this.allowedByTest.Contains(feature);
+        public bool isFeatureAllowed(EnumTormeraFeatures feature, bool showDialog, Window owner) => this.AllowedByTest.Contains(feature);
     }
 
     public static class TormeraKernelBase

@@ -89,9 +89,9 @@ namespace ZenroRa.Shared.InfoBox
             // true with no dialog.
             if (plugins.Where(p => !p.AlwaysUseSelectedInfoBoxSettings).ToList().Any())
             {
-                // Drag-and-drop always uses the Plugin type and DragAndDrop mode regardless of the
-                // arguments passed in.
-                var settings = new InfoBoxInputSettings(InfoBoxType.Plugin, InfoBoxMode.DragAndDrop)
+                // Drag-and-drop always uses the Plugin type; the mode passed in picks the plugin
+                // options the box offers.
+                var settings = new InfoBoxInputSettings(InfoBoxType.Plugin, infoBoxMode)
                 {
                     Plugins = plugins,
                     SupportDirectLinkDownload = true,
