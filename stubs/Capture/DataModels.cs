@@ -307,6 +307,8 @@ namespace Capture
         public List<(string Url, List<PrimaryAlternativeQualityFormat> QualityFormats, bool AsAudio, CapturedItem Item)> Downloads { get; } =
             new List<(string, List<PrimaryAlternativeQualityFormat>, bool, CapturedItem)>();
 
+        public void NotifyActiveRecordingFinished() => this.OnActiveRecordingFinished?.Invoke();
+
         public void SetSelectedBrowserId(string browserId) => this.SelectedBrowserId = browserId;
 
         public void SetVideoRecordingBrowserType(VideoRecordingBrowserType browserType) => this.BrowserType = browserType;

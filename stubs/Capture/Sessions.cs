@@ -66,15 +66,24 @@ namespace Capture
             new List<(CaptureSessionInfo, bool, bool)>();
 
         /// <summary>
-        /// Setting a new item tells the listeners about it.
+        /// Setting a new item tells the listeners about it; clearing the item means its recording
+        /// finished, which the video data model reports.
         /// </summary>
         public CapturedItem CurrentRecordingItem
         {
             get => this.currentRecordingItem;
             set
             {
+                bool finished = this.currentRecordingItem != null && value == null;
                 this.currentRecordingItem = value;
-                this.OnNewCurrentRecordingItemCreated?.Invoke(value, this.Type);
+                if (finished)
+                {
+                    (this.dataModel as CaptureVideoDataModel)?.NotifyActiveRecordingFinished();
+                }
+                else
+                {
+                    this.OnNewCurrentRecordingItemCreated?.Invoke(value, this.Type);
+                }
             }
         }
 
