@@ -1,4 +1,6 @@
 using Capture;
+using ManagedConfig;
+using TormeraComponents;
 
 namespace ZenroRa.Tests
 {
@@ -14,6 +16,18 @@ namespace ZenroRa.Tests
         public Engine()
         {
             this.Model = new CaptureDataModel(this.Audio, this.Video);
+        }
+
+        /// <summary>
+        /// Puts the process-wide device and config state that tests change back to its start.
+        /// </summary>
+        public static void ResetDeviceState()
+        {
+            EncodingProfilesDataModel.Instance.Video.RecentProfilesInCurrentSession.Clear();
+            EncodingProfilesDataModel.Instance.Video.SelectedProfile = new EncodingProfile();
+            EncodingProfilesDataModel.Instance.IsGPUHardwareAccelerationAvailable = false;
+            EncodingHardwareAcceleration.GPUHardwareName = string.Empty;
+            CaptureConfig.Instance.VideoHookingAutodetectFPS = true;
         }
 
         /// <summary>

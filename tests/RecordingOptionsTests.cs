@@ -24,11 +24,7 @@ namespace ZenroRa.Tests
             this.manager.SaveSettings(new VideoSiteHintSettings { SourceName = "Tube", AccurateSpeed = 2.0 });
         }
 
-        public void Dispose()
-        {
-            EncodingProfilesDataModel.Instance.IsGPUHardwareAccelerationAvailable = false;
-            EncodingHardwareAcceleration.GPUHardwareName = string.Empty;
-        }
+        public void Dispose() => Engine.ResetDeviceState();
 
         private VideoRecordingBase Set(CaptureSessionInfo session, bool isPlayerApp, SiteHintBrowser browser)
         {

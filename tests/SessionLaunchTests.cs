@@ -21,11 +21,7 @@ namespace ZenroRa.Tests
             this.site.InternalBrowser = new SiteHintBrowser { Id = "WebView2", IsInternal = true, IsInstalled = true, IsAbleForceFullHD = true };
         }
 
-        public void Dispose()
-        {
-            EncodingProfilesDataModel.Instance.Video.SelectedProfile = new EncodingProfile();
-            EncodingHardwareAcceleration.GPUHardwareName = string.Empty;
-        }
+        public void Dispose() => Engine.ResetDeviceState();
 
         private VideoSession Session(CaptureSessionMethod method) => (VideoSession)this.engine.Video.GetCaptureSession(method);
 

@@ -12,13 +12,7 @@ namespace ZenroRa.Tests
     {
         private readonly CaptureVideoDataModel video = new CaptureVideoDataModel();
 
-        public void Dispose()
-        {
-            EncodingProfilesDataModel.Instance.Video.RecentProfilesInCurrentSession.Clear();
-            EncodingProfilesDataModel.Instance.Video.SelectedProfile = new EncodingProfile();
-            EncodingHardwareAcceleration.GPUHardwareName = string.Empty;
-            CaptureConfig.Instance.VideoHookingAutodetectFPS = true;
-        }
+        public void Dispose() => Engine.ResetDeviceState();
 
         [Fact]
         public void SettingsAreExtractedSavedAndDroppedWhenBackAtDefaults()
