@@ -156,10 +156,6 @@ namespace Capture
         public bool IsStarting => false;
         public bool IsStarted { get; private set; }
         public bool IsRunning => this.IsStarted;
-        public VideoSession Session { get; private set; }
-        public string BrowserId { get; private set; }
-        public LaunchParams LaunchParams { get; private set; }
-        public ICaptureBrowser CaptureBrowser { get; private set; }
 
         /// <summary>
         /// Queues the link with the browsers of the site named portalName.
@@ -173,10 +169,6 @@ namespace Capture
 
         public void Start(VideoSession videoSession, string browserId, LaunchParams launchParams, ICaptureBrowser captureBrowser, Action started, Action ended)
         {
-            this.Session = videoSession;
-            this.BrowserId = browserId;
-            this.LaunchParams = launchParams;
-            this.CaptureBrowser = captureBrowser;
             this.queueEnded = ended;
             this.IsStarted = true;
             started();
