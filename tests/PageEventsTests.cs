@@ -26,6 +26,10 @@ namespace ZenroRa.Tests
                 Assert.Equal(("https://tube.com/e/5", "Series", "Show", 2, 5, "Pilot", true),
                     (tags.Url, tags.ContentType, tags.Title, tags.SeasonNumber, tags.EpisodeNumber, tags.EpisodeTitle, tags.IsUrlGoodForBatchRecording));
 
+                bindings.TagsDetectedAsJson("");
+                bindings.GetTags(tags);
+                Assert.Equal(("Movie", "Unknown title"), (tags.ContentType, tags.Title));
+
                 bindings.TagsDetectedAsJson("{not json");
                 bindings.GetTags(tags);
                 Assert.Equal(("Movie", "Unknown title", "Unknown title", 0, false), (tags.ContentType, tags.Title, tags.EpisodeTitle, tags.SeasonNumber, tags.IsUrlGoodForBatchRecording));
@@ -41,7 +45,7 @@ namespace ZenroRa.Tests
                 Assert.False(playing.IsPlaying);
                 bindings.FragmentToSkipStarted("Intro");
 
-                Assert.Equal(new[] { "tags", "tags", "PlaybackStarted", "TimeUpdated", "PlaybackPaused", "PlaybackStopped", "skip Intro" }, events);
+                Assert.Equal(new[] { "tags", "tags", "tags", "PlaybackStarted", "TimeUpdated", "PlaybackPaused", "PlaybackStopped", "skip Intro" }, events);
             }
             finally
             {

@@ -8,7 +8,9 @@ namespace fastJSON
     {
         public static JSON Instance { get; } = new JSON();
 
-        public T ToObject<T>(string json) => JsonConvert.DeserializeObject<T>(json);
+        // Like any unreadable JSON, text that holds no object ("", "null") throws rather than giving null.
+        public T ToObject<T>(string json) where T : class =>
+            JsonConvert.DeserializeObject<T>(json) ?? throw new JsonSerializationException("The JSON text holds no object.");
 
         public string ToJSON(object obj, bool indented) => JsonConvert.SerializeObject(obj, indented ? Formatting.Indented : Formatting.None);
     }

@@ -123,16 +123,19 @@ namespace TormeraComponents.TaskDialogs
     }
 
     /// <summary>
-    /// Stand-in of the message box: it keeps the last message and nobody answers it.
+    /// Stand-in of the message box: it hands the message to the box that the program's UI registers.
     /// </summary>
     public static class TaskDialog
     {
-        public static string LastMessage { get; private set; }
+        /// <summary>
+        /// The message box that the program's UI registers: it gets the text, caption, buttons and icon
+        /// and answers what the user chose.
+        /// </summary>
+        public static System.Func<string, string, TaskDialogCommonButtons, TaskDialogIcon, TaskDialogSimpleResult> MessageDialog { get; set; }
 
         public static TaskDialogSimpleResult ShowMessage(string text, string caption, TaskDialogCommonButtons buttons, TaskDialogIcon icon, object owner = null)
         {
-            LastMessage = text;
-            return TaskDialogSimpleResult.None;
+            return MessageDialog?.Invoke(text, caption, buttons, icon) ?? TaskDialogSimpleResult.None;
         }
     }
 }

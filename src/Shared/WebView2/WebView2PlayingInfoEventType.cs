@@ -9,10 +9,6 @@ namespace ZenroRa.Shared.WebView2
         PlaybackStopped,
         PlaybackPaused,
         PlaybackResumed,
-        TimeUpdated,
-        TagsUpdated,
-        MetadataChanged,
-        NothingToPlayDetected,
-        DurationChanged
+        TimeUpdated
     }
 }

@@ -125,17 +125,17 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         }
 
         /// <summary>
-        /// Routes player events: metadata and tag changes go to the preview panel, and playback
-        /// time goes to the control panel. Any other event type is ignored.
+        /// Routes player events: playback start, stop, pause and resume go to the preview panel, and
+        /// playback time goes to the control panel.
         /// </summary>
         private void WebView2EventsHandler_OnPlayingInfoInWebView2Changed(IWebView2EventsBindings sender, WebView2PlayingInfoEventType playingInfoEventType)
         {
             switch (playingInfoEventType)
             {
-                case WebView2PlayingInfoEventType.TagsUpdated:
-                case WebView2PlayingInfoEventType.MetadataChanged:
-                case WebView2PlayingInfoEventType.NothingToPlayDetected:
-                case WebView2PlayingInfoEventType.DurationChanged:
+                case WebView2PlayingInfoEventType.PlaybackStarted:
+                case WebView2PlayingInfoEventType.PlaybackStopped:
+                case WebView2PlayingInfoEventType.PlaybackPaused:
+                case WebView2PlayingInfoEventType.PlaybackResumed:
                     PreviewPanel.NotifyPlayingInfoChanged(sender, playingInfoEventType);
                     break;
 
