@@ -233,8 +233,6 @@ namespace Capture
         public string JavaScriptCode { get; private set; } = string.Empty;
         public string Url { get; private set; } = string.Empty;
         public int CreatedCount { get; private set; }
-        public int ReloadCount { get; private set; }
-        public List<string> ExecutedScripts { get; } = new List<string>();
 
         public bool AnyBrowsersCreated() => this.anyBrowserCreated;
 
@@ -266,7 +264,9 @@ namespace Capture
 
         public void SetJSCode(string javaScriptCode) => this.JavaScriptCode = javaScriptCode ?? string.Empty;
 
-        public void RunJSCode(string javaScriptCode) => this.ExecutedScripts.Add(javaScriptCode);
+        public void RunJSCode(string javaScriptCode)
+        {
+        }
 
         public void NavigateToUrl(string url)
         {
@@ -304,10 +304,6 @@ namespace Capture
 
         public void BrowserReload()
         {
-            if (this.BrowserCanReload())
-            {
-                this.ReloadCount++;
-            }
         }
 
         public void Reset()
