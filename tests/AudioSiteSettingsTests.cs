@@ -31,6 +31,7 @@ namespace ZenroRa.Tests
 
             manager.SaveSettings(new AudioSiteHintSettings { SourceName = "Radio" });
             Assert.DoesNotContain("Radio", this.audio.Config.SoundRecordingWithTaggingSettings);
+            Assert.Equal(0, manager.ExtractSettings("Radio").CustomSpeed);
             Assert.Contains("Tunes", this.audio.Config.SoundRecordingWithTaggingSettings);
         }
 

@@ -72,6 +72,9 @@ namespace ZenroRa.Tests
 
             box.Commands.SetHighRecordingSpeedOptionCommand.Execute(null);
             Assert.Equal("\"High speed\"", box.ActiveCriticalSettings);
+            box.Commands.SetNormalRecordingSpeedOptionCommand.Execute(null);
+            Assert.False(box.PluginInfoBoxOptions.IsHighSpeedOptionSelected);
+            Assert.Equal(string.Empty, box.ActiveCriticalSettings);
 
             player.RecordingSpeed.Speed = 2;
             box = CreateBox(InfoBoxMode.PluginRecordingOptions, new List<IPluginManaged> { player });

@@ -35,6 +35,7 @@ namespace ZenroRa.Tests
             Assert.DoesNotContain("Clips", json);
             Assert.DoesNotContain("\"SourceName\":\"\"", json);
             Assert.Contains("\"AccurateSpeed\":2.0", json);
+            Assert.Equal(RecordingModeType.BrowseAndLoad, manager.ExtractSettings("Clips").RecordingMode);
         }
 
         [Fact]

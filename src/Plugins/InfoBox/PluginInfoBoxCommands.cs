@@ -32,19 +32,20 @@ namespace ZenroRa.Plugins.InfoBox
         }
 
         /// <summary>
-        /// Only the chosen flag is set to true; the other flag is never cleared here, so any
-        /// exclusivity must come from the options object. The controller is then told the option
-        /// changed.
+        /// The chosen flag is set to true and the other one cleared. The controller is then told the
+        /// option changed.
         /// </summary>
         private void SetRecordingSpeed(bool toHighSpeed)
         {
             if (toHighSpeed)
             {
                 this.pluginInfoBox.PluginInfoBoxOptions.IsHighSpeedOptionSelected = true;
+                this.pluginInfoBox.PluginInfoBoxOptions.IsNormalSpeedOptionSelected = false;
             }
             else
             {
                 this.pluginInfoBox.PluginInfoBoxOptions.IsNormalSpeedOptionSelected = true;
+                this.pluginInfoBox.PluginInfoBoxOptions.IsHighSpeedOptionSelected = false;
             }
 
             this.ChangeRecordingOption();

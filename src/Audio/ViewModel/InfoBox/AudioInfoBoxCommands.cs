@@ -54,10 +54,12 @@ namespace ZenroRa.Audio.ViewModel.InfoBox
             if (toHighSpeed)
             {
                 audioInfoBox.AudioInfoBoxOptions.IsHighSpeedOptionSelected = true;
+                audioInfoBox.AudioInfoBoxOptions.IsNormalSpeedOptionSelected = false;
             }
             else
             {
                 audioInfoBox.AudioInfoBoxOptions.IsNormalSpeedOptionSelected = true;
+                audioInfoBox.AudioInfoBoxOptions.IsHighSpeedOptionSelected = false;
             }
 
             // Refreshes the box so the warnings match the chosen speed.

@@ -44,12 +44,10 @@ namespace ZenroRa.Audio.ViewModel.RecordingSession
         }
         public void SaveSettings(AudioSiteHintSettings siteHintSettings, bool force = false)
         {
-            // The cache is reloaded only after a real store; a removal leaves the old cached
-            // object in place.
-            if (SettingsStorage.SetPropertiesForSource(siteHintSettings, force))
-            {
-                ExtractNewActualSettings(siteHintSettings.SourceName);
-            }
+            // The cache is reloaded after a store and after a removal alike, so it never keeps an
+            // entry that storage no longer holds.
+            SettingsStorage.SetPropertiesForSource(siteHintSettings, force);
+            ExtractNewActualSettings(siteHintSettings.SourceName);
         }
         public void SaveRecordingSettings(AudioSiteHintSettings siteHintSettings, Capture.SoundRecordingBase soundRecording)
         {

@@ -59,14 +59,11 @@ namespace ZenroRa.Video.ViewModel.RecordingSession
 
 		public void SaveSettings(VideoSiteHintSettings siteHintSettings, bool force = false)
 		{
-			// The cache is refreshed only when storage reports an update. A save that removes the
-			// entry leaves the old cached object in place.
-			bool updated = this.SettingsStorage.SetPropertiesForSource(siteHintSettings, force);
+			// The cache is refreshed after an update and after a removal alike, so it never keeps
+			// an entry that storage no longer holds.
+			this.SettingsStorage.SetPropertiesForSource(siteHintSettings, force);
 
-			if (updated)
-			{
-				this.ExtractNewActualSettings(siteHintSettings.SourceName);
-			}
+			this.ExtractNewActualSettings(siteHintSettings.SourceName);
 		}
 
 		public void FixSavedSettings(VideoSiteHintSettings siteHintSettings, VideoRecordingBase videoRecording)
