@@ -32,6 +32,7 @@ namespace ZenroRa.Tests
             Assert.Equal("https://music.com/a", music.SiteUrl);
             Assert.Null(LinksResolver.GetSiteHintByLink(true, "https://clips.com/v/1", engine.Model, false));
             Assert.True(LinksResolver.IsSiteHintBySourceKeyExist(false, "clips.com", engine.Model));
+            Assert.False(LinksResolver.IsSiteHintBySourceKeyExist(false, null, engine.Model));
         }
 
         [Fact]

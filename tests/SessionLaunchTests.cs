@@ -72,6 +72,13 @@ namespace ZenroRa.Tests
 
             var method = new CaptureSessionInfo { GroupName = "Tube", IsMethod = true, Method = CaptureSessionMethod.anyscreen };
             Assert.False(VideoSessionLauncher.RunInternalRecordingWitoutOptionsSelection(session, method, this.engine.Video, this.manager, null, null));
+
+            var saved = new VideoSiteHintSettings { SourceName = "Tube" };
+            saved.InfoBoxSettings.DoNotShowAgain = true;
+            this.manager.SaveSettings(saved);
+            this.site.IsInternalRecordingSupported = false;
+            this.site.InternalBrowser = null;
+            Assert.False(VideoSessionLauncher.RunInternalRecordingWitoutOptionsSelection(session, this.site, this.engine.Video, this.manager, null, null));
         }
     }
 }

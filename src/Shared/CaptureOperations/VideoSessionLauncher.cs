@@ -97,8 +97,9 @@ namespace ZenroRa.Shared.CaptureOperations
             ICaptureVideoDataModel videoDataModel, VideoSiteHintsSettingsManager settingsManager, InternalRecordingViewModel internalRecording,
             ICaptureMiniWindow captureMiniWindow)
         {
-            // Only site sessions are eligible, not method entries, with method anyscreen or url.
-            if (!sessionInfo.IsMethod && (sessionInfo.Method == CaptureSessionMethod.anyscreen
+            // Only site sessions that support internal recording are eligible, not method entries,
+            // with method anyscreen or url.
+            if (!sessionInfo.IsMethod && sessionInfo.IsInternalRecordingSupported && (sessionInfo.Method == CaptureSessionMethod.anyscreen
                 || sessionInfo.Method == CaptureSessionMethod.url))
             {
 

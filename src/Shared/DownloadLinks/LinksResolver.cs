@@ -51,8 +51,8 @@ namespace ZenroRa.Shared.DownloadLinks
             // Looks up by exact key first; if that fails and the key contains ".com", every ".com"
             // is replaced with ".link" and the lookup is retried.
             var siteHint = isAudio ? captureDataModel.AudioDataModel.FindSite(siteHintSourceKey) : captureDataModel.VideoDataModel.FindSite(siteHintSourceKey);
-            // A null key throws here, as Contains is called on it.
-            if (siteHint == null && siteHintSourceKey.Contains(".com"))
+            // A null or empty key gives no hint and no retry.
+            if (siteHint == null && !string.IsNullOrEmpty(siteHintSourceKey) && siteHintSourceKey.Contains(".com"))
             {
                 var siteHintSourceKey2 = siteHintSourceKey.Replace(".com", ".link");
                 siteHint = isAudio ? captureDataModel.AudioDataModel.FindSite(siteHintSourceKey2) : captureDataModel.VideoDataModel.FindSite(siteHintSourceKey2);

@@ -28,8 +28,11 @@ namespace ZenroRa.Shared.WebView2
 
     public void Reset()
     {
-      this.actualCaptureTags = this.CreateUnknownCaptureTags();
-      this.actualPlayingInfo = new WebView2CapturePlayingInfo();
+      lock (this.lockObj)
+      {
+        this.actualCaptureTags = this.CreateUnknownCaptureTags();
+        this.actualPlayingInfo = new WebView2CapturePlayingInfo();
+      }
     }
 
     public void TagsDetectedAsJson(string json)
