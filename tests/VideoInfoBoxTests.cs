@@ -55,6 +55,12 @@ namespace ZenroRa.Tests
             var saved = new VideoSiteHintsSettingsManager(this.engine.Video).ExtractSettings("Clips");
             Assert.Equal(RecordingModeType.DragAndDrop, saved.RecordingMode);
             Assert.True(saved.InfoBoxSettings.DoNotShowAgain);
+
+            saved.InfoBoxSettings.DoNotShowAgain = false;
+            this.manager.SaveSettings(saved, true);
+            box = this.CreateBox(InfoBoxMode.Confirmation);
+            Assert.True(box.NeedToShowInfoBox(InfoBoxMode.QuestionWithCheckbox, CaptureSessionMethod.VideoRecording));
+            Assert.True(box.VideoInfoBoxOptions.IsDragAndDropOptionSelected);
         }
 
         [Fact]

@@ -36,6 +36,9 @@ namespace ZenroRa.Tests
             Assert.DoesNotContain("\"SourceName\":\"\"", json);
             Assert.Contains("\"AccurateSpeed\":2.0", json);
             Assert.Equal(RecordingModeType.BrowseAndLoad, manager.ExtractSettings("Clips").RecordingMode);
+
+            manager.SaveSettings(new VideoSiteHintSettings { SourceName = "Clips", IsRecordingVideoAsAudioEnabled = true });
+            Assert.True(new VideoSiteHintsSettingsManager(this.video).ExtractSettings("Clips").IsRecordingVideoAsAudioEnabled);
         }
 
         [Fact]

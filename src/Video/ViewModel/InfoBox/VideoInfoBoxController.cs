@@ -47,8 +47,8 @@ namespace ZenroRa.Video.ViewModel.InfoBox
       this.IsAudio = false;
       this.VideoSettingsManager = settings.VideoSettingsManager;
       this.LoadInfoBox();
-      // Options and commands exist only for modes that can show recording choices; in other modes
-      // both stay null, so code that touches them must check the mode first.
+      // Options and commands are created here only for modes that can show recording choices;
+      // NeedToShowInfoBox creates the options for a box built in another mode.
       if (this.Mode != InfoBoxMode.QuestionWithCheckbox && this.Mode != InfoBoxMode.RecordingInfo && this.Mode != InfoBoxMode.RecordingModeSettingsChangedInfo)
         return;
       this.VideoInfoBoxOptions = new VideoInfoBoxOptions();
@@ -119,6 +119,9 @@ namespace ZenroRa.Video.ViewModel.InfoBox
     {
       this.Mode = infoBoxMode;
       this.SourceType = sessionType;
+      // A box built for a mode without recording choices gets its options when a later mode needs
+      // them.
+      this.VideoInfoBoxOptions = this.VideoInfoBoxOptions ?? new VideoInfoBoxOptions();
       // RecordingInfo is always refreshed, even when "don't show again" is set, because the panel
       // is purely informational there.
       if (this.Mode == InfoBoxMode.RecordingInfo || !this.DoNotShowAgain)

@@ -142,9 +142,9 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         }
 
         /// <summary>
-        /// Fires for both the save-all and pick sessions. Clean runs at the end on every call, so
-        /// each new recording item first resets the panel and the dispatched work fills it in
-        /// afterwards.
+        /// Fires for both the save-all and pick sessions. Clean runs before the dispatched work on
+        /// every call, so each new recording item first resets the panel and the dispatched work
+        /// fills it in afterwards.
         /// </summary>
         private async void VideoSession_OnNewCurrentRecordingItemCreated(CapturedItem capturedItem, CaptureSessionMethod sessionMethod)
         {
@@ -159,6 +159,7 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
                     return;
                 }
 
+                this.Clean();
                 // Resolving and tag notification run on the UI dispatcher because they set bound
                 // properties.
                 await UIDispatcher.BeginInvoke(new Action(
@@ -172,8 +173,10 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
                     }
                 ));
             }
-
-            this.Clean();
+            else
+            {
+                this.Clean();
+            }
         }
 
         /// <summary>

@@ -32,9 +32,8 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         private const int AutoStopAllEpisodesRecordingAfterTimeout = 60000; //1 minute;
 
         /// <summary>
-        /// Counted down in 1000 ms steps by the auto-stop loop and never restored there. Only
-        /// SetAutoStopTimeOut resets it, so a second finish event in the same recording starts from
-        /// whatever is left.
+        /// Each auto-stop loop counts down its own copy in 1000 ms steps, so every finish event
+        /// waits the whole period. Only SetAutoStopTimeOut changes it.
         /// </summary>
         private int autoStopTimeOut = AutoStopVideoRecordingAfterTimeout;
         private InternalRecordingState recordingState;
@@ -146,12 +145,11 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         }
 
         /// <summary>
-        /// Reads ActiveVideoSession without a null check, so this runs correctly only after
-        /// SetActiveSession has found a video session.
+        /// Does nothing while no video session is active, as in preview or before SetActiveSession.
         /// </summary>
         private void WebView2EventsHandler_OnFragmentToSkipStarted(IWebView2EventsBindings sender, string fragmentTitle)
         {
-            if (ActiveVideoSession.CurrentRecordingItem != null && ActiveVideoSession.CurrentRecordingItem.CoreItem != null)
+            if (ActiveVideoSession?.CurrentRecordingItem != null && ActiveVideoSession.CurrentRecordingItem.CoreItem != null)
             {
                 ActiveVideoSession.CurrentRecordingItem.CoreItem.FragmentToSkipStarted(fragmentTitle);
             }
@@ -159,7 +157,7 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
 
         private void WebView2EventsHandler_OnFragmentToSkipStopped(IWebView2EventsBindings sender, string fragmentTitle)
         {
-            if (ActiveVideoSession.CurrentRecordingItem != null && ActiveVideoSession.CurrentRecordingItem.CoreItem != null)
+            if (ActiveVideoSession?.CurrentRecordingItem != null && ActiveVideoSession.CurrentRecordingItem.CoreItem != null)
             {
                 ActiveVideoSession.CurrentRecordingItem.CoreItem.FragmentToSkipStopped(fragmentTitle);
             }
@@ -180,10 +178,11 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
                 // timeout is left unchanged.
                 if (IsRecordingActive())
                 {
-                    while (autoStopTimeOut > 0)
+                    var timeOut = autoStopTimeOut;
+                    while (timeOut > 0)
                     {
                         await Task.Delay(1000);
-                        autoStopTimeOut -= 1000;
+                        timeOut -= 1000;
 
                         if (!IsRecordingActive()) return;
                     }
@@ -815,10 +814,10 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
         }
 
         /// <summary>
-        /// One browser control is shared between holders. The first holder before the activated one
-        /// that gives up its control through CutCaptureBrowser hands it over. A new control is
-        /// created only if no holder had one. HashSet enumeration order is not defined, so which
-        /// holder gives up its control is not fixed.
+        /// One browser control is shared between holders. The activated holder keeps its own control;
+        /// else the first other holder that gives up its control through CutCaptureBrowser hands it
+        /// over. A new control is created only if no holder had one. HashSet enumeration order is
+        /// not defined, so which holder gives up its control is not fixed.
         /// </summary>
         public void PanelActivated(IInternalBrowserHolder activatedBrowserHolder)
         {
@@ -831,7 +830,7 @@ namespace ZenroRa.Video.ViewModel.InternalVideoRecording
                 if (browserHolder == activatedBrowserHolder)
                 {
                     browser = browserHolder.GetCaptureBrowserElement();
-                    break;
+                    if (browser != null) break;
                 }
                 else
                 {

@@ -344,7 +344,7 @@ namespace ZenroRa.Video.ViewModel.RecordingSession
 		/// <summary>
 		/// This is true when any value differs from its default. Defaults: full HD on, surround
 		/// off, subtitles Search with no language, mode BrowseAndLoad, splitting on, speed off, GPU
-		/// on, FPS autodetect on, expert off.
+		/// on, FPS autodetect on, video as audio off, expert off.
 		/// </summary>
 		public override bool IsChanged()
 		{
@@ -359,6 +359,7 @@ namespace ZenroRa.Video.ViewModel.RecordingSession
 				this.IsHighRecordingSpeedEnabled ||
 				!this.IsUsingGPUEncodingEnabled ||
 				!this.IsFrameRateAutodetectEnabled ||
+				this.IsRecordingVideoAsAudioEnabled ||
 				this.IsExpertOptionsEnabled;
 		}
 	}
